@@ -11,6 +11,7 @@ using PromoStandards.InventoryService.Contract.v1;
 namespace OrderShipmentNotification
 {
 
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
     public class OrderShipmentNotif : OrderShipmentNotificationService
     {
         PromoStandardEntities db = new PromoStandardEntities();
