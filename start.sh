@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
-# Installs the Debian packages that are missing, builds, and starts the service on 127.0.0.1:
-# PostgreSQL with the schema loaded, and fastcgi-mono-server4 behind nginx. Prints the service's URL. Run as root: bash start.sh
+# Installs the Debian packages that are missing, builds, and starts the service on 127.0.0.1: PostgreSQL
+# with the schema loaded, an SMTP server that prints the mail it gets to $run/smtp.log, and
+# fastcgi-mono-server4 behind nginx. Prints the service's URL. Run as root: bash start.sh
 set -e
 cd "$(dirname "$0")"
 web=$PWD/src/PRIROTIA/OrderShipmentNotification run=/tmp/order-shipment-notification
@@ -16,7 +17,9 @@ runuser -u postgres -- $pg/pg_ctl -D $run/pg status >/dev/null ||
 psql $db -Atc "SELECT 1 FROM pg_database WHERE datname = 'promostandards'" | grep -q 1 || createdb $db promostandards
 PGOPTIONS=--client-min-messages=warning psql $db -d promostandards -q -f $web/App_Data/schema.sql
 [ ! -f $run/nginx.pid ] || nginx -c $run/nginx.conf -s stop 2>/dev/null || true
-pkill -f "fastcgi-mono-server4.exe /applications=/:$web" && sleep 1 || true
+pkill -f "smtpd -n -c DebuggingServer 127.0.0.1:2525" || true
+setsid python3 -u -W ignore -m smtpd -n -c DebuggingServer 127.0.0.1:2525 >$run/smtp.log 2>&1 &
+pkill -f "fastcgi-mono-server4.exe .*/socket=tcp:127.0.0.1:9000" && sleep 1 || true
 LANG=en_US.UTF-8 setsid fastcgi-mono-server4 /applications=/:$web /socket=tcp:127.0.0.1:9000 >$run/mono.log 2>&1 &
 cat >$run/nginx.conf <<EON
 pid $run/nginx.pid; error_log $run/nginx.log;

@@ -18,10 +18,11 @@ INSERT INTO "tbl_Shipment" ("custNo", "purchaseOrderNumber", "SalesOrderArray", 
     ('TEST2', 'PO-9', 'SO-9', true, 'TRK-Z', '2026-03-10 09:00', 'USPS', '5 Bay St', '', '', 'Tampa', 'FL', '33601', 'US', '7 Pine Ct', '', '', 'Miami', 'FL', '33101', 'US');
 SQL
 pass=0 fail=0
-call() { # $1: the request's elements; the rest goes to curl. Sets $r to the answer and the newest tbl_zLogs row.
+mail=/tmp/order-shipment-notification/smtp.log
+call() { # $1: the request's elements; the rest goes to curl. Sets $r to the answer, the newest tbl_zLogs row and the mail sent.
     r=$(curl -s -H 'Content-Type: text/xml; charset=utf-8' -H 'SOAPAction: "getOrderShipmentNotification"' "${@:2}" --data \
         "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><GetOrderShipmentNotificationRequest xmlns=\"http://www.promostandards.org/WSDL/OrderShipmentNotificationService/1.0.0/\">$1</GetOrderShipmentNotificationRequest></s:Body></s:Envelope>" "$url")
-    r+=" LOG:$(db -c 'SELECT "Logs", "Parameters", "CustomerEmail", "IP_Source" FROM "tbl_zLogs" ORDER BY id DESC LIMIT 1')"
+    r+=" LOG:$(db -c 'SELECT "Logs", "Parameters", "CustomerEmail", "IP_Source" FROM "tbl_zLogs" ORDER BY id DESC LIMIT 1') MAILS:$(grep -c 'MESSAGE FOLLOWS' $mail) $(cat $mail)"
 }
 q() { echo "<wsVersion>1.0.0</wsVersion><id>${4-one@test.example}</id><password>${5-secret1}</password><queryType>$1</queryType><referenceNumber>$2</referenceNumber>$3"; }
 check() { # a name, then what $r must hold; '!' before a text: what it must not
@@ -56,10 +57,11 @@ check "110: no id" '<code>110</code>' 'LOG:Authentication Credential Required|'
 call "$(q 1 PO-1 '' nobody@test.example)"
 check "100: unknown id" '<code>100</code><description>ID nobody@test.example not found.</description>' '|nobody@test.example|'
 call "$(q 1 PO-1 '' two@test.example secret1)"
-check "105: another customer's password" '<code>105</code>' '!TRK-' 'LOG:Authentication Credentials failed|'
+check "105: another customer's password; no error report mailed for it or any call before" '<code>105</code>' '!TRK-' 'LOG:Authentication Credentials failed|' 'MAILS:0'
 call "$(q 4 PO-1)"
 check "300: queryType 4" '<code>300</code>' 'LOG:queryType not found|'
 call "$(q 1 PO-1 | sed 's|<referenceNumber>.*</referenceNumber>||')"
-check "999: no referenceNumber" '<code>999</code><description>General Error' 'Reference Number:  |'
+check "999: no referenceNumber; its error report is mailed" '<code>999</code><description>General Error' 'Reference Number:  |' 'MAILS:1' \
+    "Subject: Web Api Error Report" '<p>Parameters: wsVersion: 1.0.0 | ID: one@test.example | Reference Number:  | Shipdate: '
 echo "$pass passed, $fail failed"
 [ $fail = 0 ]

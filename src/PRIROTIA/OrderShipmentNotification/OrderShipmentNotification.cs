@@ -187,6 +187,7 @@ namespace OrderShipmentNotification
                     erroMessages.code = 999;
                     erroMessages.description = "General Error —— Contact the System Service Provider.";
                     responses.errorMessage = erroMessages;
+                    SendErrors(ex, param);
                 }
 
                 errorMsg = ex.Message;
@@ -231,9 +232,6 @@ namespace OrderShipmentNotification
 
             msg.Body = messageBody;
             var smtpclient = new SmtpClient {
-                Host = "smtp.emailsrvr.com",
-                Port = 587,
-                Credentials = new System.Net.NetworkCredential("SMTP_USERNAME", "SMTP_PASSWORD"),
                 DeliveryMethod = SmtpDeliveryMethod.Network
             };
             smtpclient.Send(msg);
