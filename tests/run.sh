@@ -2,7 +2,7 @@
 # Starts the service as the README does, loads its own customers and shipments, posts SOAP requests with
 # curl and checks each answer and the tbl_zLogs row the call left. Ends with 'N passed, N failed'.
 cd "$(dirname "$0")/.."
-url=$(bash start.sh | tee /dev/stderr | tail -n 1) && [[ $url == http* ]] || { echo "the service did not start"; exit 1; }
+url=$(bash start.sh | tee >(cat >&2) | tail -n 1) && [[ $url == http* ]] || { echo "the service did not start"; exit 1; }
 db() { psql -h 127.0.0.1 -p 55432 -U postgres -d promostandards -Atq "$@"; }
 db <<'SQL'
 DELETE FROM "tbl_Customer" WHERE "Email" LIKE '%@test.example';
