@@ -83,8 +83,8 @@ namespace OrderShipmentNotification
                 var counter = 0;
                 var custNo = "";
                 var refno = "";
-                var refnosearch = request.GetOrderShipmentNotificationRequest.referenceNumber.Split('|');
-                if (refnosearch.Length > 1) {
+                var refnosearch = (request.GetOrderShipmentNotificationRequest.referenceNumber ?? "").Split('|');
+                if (refnosearch.Length > 1 && customers.Exists(c => c.CustomerNumber == refnosearch[refnosearch.Length - 1])) {
                     custNo = refnosearch[refnosearch.Length - 1];
                     refno = refnosearch[0];
                 }
@@ -116,7 +116,7 @@ namespace OrderShipmentNotification
                         new GetOrderShipmentNotificationResponseOrderShipmentNotificationSalesOrderShipmentLocationPackage {
                             trackingNumber = row.trackNo,
                             shipmentMethod = row.shipmethod,
-                            shipmentDate = System.DateTime.Parse(row.shipDate.ToString())
+                            shipmentDate = System.DateTime.Parse(row.shipDate.GetValueOrDefault().ToString())
                         };
                     shipFromAddr[counter] =
                         new GetOrderShipmentNotificationResponseOrderShipmentNotificationSalesOrderShipmentLocationShipFromAddress {
