@@ -4,7 +4,7 @@
 # fastcgi-mono-server4 behind nginx. Prints the service's URL. Run as root: bash start.sh
 set -e
 cd "$(dirname "$0")"
-web=$PWD/src/PRIROTIA/OrderShipmentNotification run=/tmp/order-shipment-notification
+web=$PWD/src/OrderShipmentNotification run=/tmp/order-shipment-notification
 url=http://127.0.0.1:8080/OrderShipmentNotification.svc
 missing=$(for p in postgresql-15 mono-complete mono-fastcgi-server4 nginx-light; do dpkg -s $p >/dev/null 2>&1 || echo $p; done)
 [ -z "$missing" ] || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null; }
