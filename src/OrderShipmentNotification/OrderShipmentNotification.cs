@@ -15,7 +15,7 @@ namespace OrderShipmentNotification
     public class OrderShipmentNotif : OrderShipmentNotificationService
     {
         PromoStandardEntities db = new PromoStandardEntities();
-        CustomerHandler db1 = new CustomerHandler();
+        CustomerHandler customerDb = new CustomerHandler();
         #region OrderShipmentNotification
         public getOrderShipmentNotificationResponse1 getOrderShipmentNotification(
             getOrderShipmentNotificationRequest1 request)
@@ -51,7 +51,7 @@ namespace OrderShipmentNotification
 
                 if (request.GetOrderShipmentNotificationRequest.id != null) {
                     customers =
-                        db1.tbl_Customer.Where(c => c.Email == request.GetOrderShipmentNotificationRequest.id).ToList();
+                        customerDb.tbl_Customer.Where(c => c.Email == request.GetOrderShipmentNotificationRequest.id).ToList();
                     if (customers.Count == 0) {
                         erroMessages.code = 100;
                         erroMessages.description = "ID " + request.GetOrderShipmentNotificationRequest.id + " not found.";
